@@ -41,7 +41,7 @@ namespace AppServer
 
         private static string Describir(object[] arr)
         {
-            return "[" + string.Join(",", arr.Select(o => o is object[] ? Describir((object[])o) : Convert.ToString(o))) + "]";
+            return "[" + string.Join(",", arr.Select(o => o is object[] ? Describir((object[])o) : o is string ? "'" + o + "'" : Convert.ToString(o))) + "]";
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
