@@ -373,12 +373,11 @@ namespace KSoMedcoBD
             }
             catch (TimeoutException ex)
             {
-                // A timeout returns 0 with the message in p_txtError and 0 in p_data_out.
-                // InicializaServer treats a 0 result as a successful login, so a replay that times
-                // out does not throw there.
+                // A timeout returns -1 with the message in p_txtError and 0 in p_data_out, so it
+                // reads as a failed login and a replay in InicializaServer throws there.
                 p_data_out=0;
                 p_txtError = ex.Message;
-                return 0;
+                return -1;
             }
             catch (Exception ex)
             {
@@ -628,6 +627,9 @@ namespace KSoMedcoBD
             g_valueA = valueA;
             g_valueB = valueB;
            
+            // the channel being replaced is aborted so its session is not left open
+            if (com != null)
+                ((IClientChannel)com).Abort();
             // create a discovery-enabled channel
             com = new KactusDiscovery.ServiceWrapper<IKSoMedcoWCF>(valueA, valueB).Channel;
         }
