@@ -15,7 +15,7 @@ namespace KSoMedcoBD
     [Guid("2F06F353-5C8D-4666-9676-8B2BC04BC920")]
     public interface IKSoMedco
     {
-         void Set_Appserver(string valueA, string valueB);
+         void Set_Appserver(string pStServidor, string pStPuerto);
          int ProgramLogin(object p_data_in,out object p_data_out, out string p_txtError);
          int Generic(object pDataIN, out object pDataOUT);
          DateTime BuscarFechaServidor();
@@ -60,8 +60,8 @@ namespace KSoMedcoBD
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_Servidor;
+        String g_Puerto;
 
 
         public KSoMedco()
@@ -77,7 +77,7 @@ namespace KSoMedcoBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
                 throw new COMException(g_Txterror);
         }
@@ -622,16 +622,16 @@ namespace KSoMedcoBD
         /// The two values are kept so InicializaServer can rebuild the channel later. This method
         /// must run before any other call, since com stays null until then.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStServidor, String pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
            
             // the channel being replaced is aborted so its session is not left open
             if (com != null)
                 ((IClientChannel)com).Abort();
             // create a discovery-enabled channel
-            com = new KactusDiscovery.ServiceWrapper<IKSoMedcoWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKSoMedcoWCF>(pStServidor, pStPuerto).Channel;
         }
         private void OnChannelFaulted(Object sender, EventArgs e)
         {
