@@ -106,20 +106,20 @@ namespace KSoMedcoBD
                 // Reconnects and retries exactly once. A failure on the retry is not caught here
                 // and goes to the COM caller as it is.
                 InicializaServer();
-                object response1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (response1 == null)
+                object response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (response == null)
                     return System.DBNull.Value;
 
-                return response1;
+                return response;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object response1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (response1 == null)
+                object response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (response == null)
                     return System.DBNull.Value;
 
-                return response1;
+                return response;
             }
             catch (Exception ex)
             {
@@ -201,9 +201,7 @@ namespace KSoMedcoBD
 
             try
             {
-                object response9 = com.AS_DataRequest(ProviderName, arr);
-
-                return response9;
+                return com.AS_DataRequest(ProviderName, arr);
 
                 
             }
@@ -232,8 +230,7 @@ namespace KSoMedcoBD
         {
             try
             {
-                object response10 = com.AS_GetProviderNames();
-                return response10;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -259,8 +256,7 @@ namespace KSoMedcoBD
         {
             try
             {
-                object response11 = com.AS_GetParams(ProviderName, ref OwnerData);
-                return response11;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
 
             }
             catch (FaultException ex)
@@ -400,10 +396,10 @@ namespace KSoMedcoBD
 
             try
             {
-                object[] pDataOUT1;
-                int value = com.Generic(arr, out pDataOUT1);
+                object[] lArrOut;
+                int value = com.Generic(arr, out lArrOut);
 
-                pDataOUT = pDataOUT1;
+                pDataOUT = lArrOut;
                 
                 return value;
             }
